@@ -10,7 +10,6 @@ using LinkCommunication.Core.Enum;
 using LinkCommunication.Core.Request;
 
 using LinkCommunication.Core.Request.Enum;
-using LinkCommunication.Communication.Enum;
 using LinkCommunication.Exceptions;
 
 namespace LinkCommunication.Communication

@@ -25,7 +25,7 @@ namespace LinkCommunication.Core
                     byteArray[i / 2] = Convert.ToByte(extract, 16);
             }
             string result = Encoding.ASCII.GetString(byteArray);
-            while (result.EndsWith("\0"))
+            while (result.EndsWith("\0", StringComparison.Ordinal))
                 result = result.Substring(0, result.Length - 1);
 
             return result;
@@ -134,12 +134,15 @@ namespace LinkCommunication.Core
             return result;
         }
 
-        public static byte[] IntStrToBytes(string value)
+        public static byte[] IntStrToBytes(string value, int length = 2)
         {
             byte[] tmp = BitConverter.GetBytes(Int32.Parse(value));
-            // Keeps the two low bytes and swaps them, giving big-endian order on a little-endian
-            // machine: "258" gives 01 02, and values beyond 16 bits lose their high bits.
-            return new byte[2] { tmp[1], tmp[0] };
+            // Keeps the length low bytes in big-endian order on a little-endian machine: "258"
+            // gives 01 02, "3" with length 1 gives 03, and higher bits are lost.
+            byte[] result = new byte[length];
+            for (int i = 0; i < length; i++)
+                result[i] = tmp[length - 1 - i];
+            return result;
         }
 
         /// <summary>

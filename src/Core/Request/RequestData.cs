@@ -85,14 +85,15 @@ namespace LinkCommunication.Core.Request
                             value = MsgHelper.BoolStrToBytes(this.Value);
                             break;
                         case MsgFormat.INT:
-                            value = MsgHelper.IntStrToBytes(this.Value);
+                            value = MsgHelper.IntStrToBytes(this.Value, (int)this.ValueLength);
                             break;
                         case MsgFormat.HEX:
                             value = MsgHelper.HexToBytes(this.Value);
                             break;
                     }
-                    // A value longer than the room left makes CopyTo throw, which surfaces as
-                    // BadFormatException; a shorter one leaves zero bytes before the end byte.
+                    // A value two or more bytes longer than its field makes CopyTo throw, which
+                    // surfaces as BadFormatException (one byte over is lost under the end byte); a
+                    // shorter one leaves zero bytes before the end byte.
                     value.CopyTo(data, total++);
                 }
                 else if (this.Type == RequestType.Update)
