@@ -16,7 +16,6 @@ namespace LinkCommunication.Tests
     {
         public string Reply = "USB: 020603";
         public List<byte[]> Frames = new List<byte[]>();
-        public RequestData Failed;
 
         public FakeManager()
         {
@@ -37,13 +36,13 @@ namespace LinkCommunication.Tests
             base.Trace(this.Reply);
         }
 
-        // Queues one call and gives its value, or its error code
-        public string Run(Action<Action<string>, Action<ErrorCodes, RequestData>> call)
+        // Queues one call and gives its value, or its error code and request to failed
+        public static string Run(Action<Action<string>, Action<ErrorCodes, RequestData>> call, Action<RequestData> failed = null)
         {
             TaskCompletionSource<string> result = new TaskCompletionSource<string>();
             call(value => result.TrySetResult(value), (error, request) =>
             {
-                this.Failed = request;
+                failed?.Invoke(request);
                 result.TrySetResult(error.ToString());
             });
             Assert.True(result.Task.Wait(15000), "no answer");
@@ -52,7 +51,7 @@ namespace LinkCommunication.Tests
 
         public byte[] Frame(Action<Action<string>, Action<ErrorCodes, RequestData>> call)
         {
-            this.Run(call);
+            Run(call);
             return this.Frames[this.Frames.Count - 1];
         }
     }

@@ -1,5 +1,6 @@
 using LinkCommunication.Core;
 using LinkCommunication.Core.Enum;
+using LinkCommunication.Core.Request;
 using LinkCommunication.Exceptions;
 using System;
 using System.Linq;
@@ -65,9 +66,9 @@ namespace LinkCommunication.Tests
         [Fact]
         public void FirmwareFrames()
         {
-            // XOR of 01 02 04 is 07, then the block padded with FF to 256 bytes
-            byte[] frame = this.manager.Frame((cb, err) => this.manager.SendFirmwareStart(new byte[] { 1, 2, 4 }, DeviceType.Link, cb, err));
-            Assert.Equal(Hex("02 01 06 55 4D 53 20 07 20 01 02 04 " + Pad("", 253) + " 03"), Convert.ToHexString(frame));
+            // XOR of 0F 33 01 is 3D, then the block padded with FF to 256 bytes
+            byte[] frame = this.manager.Frame((cb, err) => this.manager.SendFirmwareStart(new byte[] { 0x0F, 0x33, 0x01 }, DeviceType.Link, cb, err));
+            Assert.Equal(Hex("02 01 06 55 4D 53 20 3D 20 0F 33 01 " + Pad("", 253) + " 03"), Convert.ToHexString(frame));
 
             frame = this.manager.Frame((cb, err) => this.manager.SendFirmwareNanoSpy("NANO1", cb, err));
             Assert.Equal(Hex("02 00 10 55 55 4E 20 4E 41 4E 4F 31 " + Pad("00", 6) + " 03"), Convert.ToHexString(frame));
@@ -76,11 +77,12 @@ namespace LinkCommunication.Tests
         [Fact]
         public void ValueThatCannotBeEncodedIsNotSent()
         {
-            Assert.Equal("Wrong_Format", this.manager.Run((cb, err) => this.manager.WriteEthIP(cb, "1.2.3", err)));
-            Assert.Throws<BadFormatException>(() => this.manager.Failed.ToBytes());
+            RequestData failed = null;
+            Assert.Equal("Wrong_Format", FakeManager.Run((cb, err) => this.manager.WriteEthIP(cb, "1.2.3", err), r => failed = r));
+            Assert.Throws<BadFormatException>(() => failed.ToBytes());
 
-            Assert.Equal("Wrong_Format", this.manager.Run((cb, err) => this.manager.SendCmdTracking(new byte[30], cb, true, err)));
-            Assert.Throws<BadFormatException>(() => this.manager.Failed.ToBytes());
+            Assert.Equal("Wrong_Format", FakeManager.Run((cb, err) => this.manager.SendCmdTracking(new byte[30], cb, true, err), r => failed = r));
+            Assert.Throws<BadFormatException>(() => failed.ToBytes());
 
             Assert.Empty(this.manager.Frames);
         }
