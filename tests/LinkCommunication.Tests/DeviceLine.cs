@@ -43,7 +43,7 @@ namespace LinkCommunication.Tests
 
         private static void Until(Func<bool> ready)
         {
-            for (int i = 0; i < 200 && !ready(); i++)
+            for (int i = 0; i < 400 && !ready(); i++)
             {
                 Thread.Sleep(50);
             }

@@ -1,6 +1,7 @@
 using LinkCommunication.Communication;
 using LinkCommunication.Core;
 using LinkCommunication.Core.Enum;
+using LinkCommunication.Core.Request;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -65,8 +66,8 @@ namespace LinkCommunication.Tests
         public void SettingsReadBackAsWritten()
         {
             UsbManager manager = Connect(this.line.Port);
-            var settings = new (Action<Action<string>, string, Action<ErrorCodes, LinkCommunication.Core.Request.RequestData>> write,
-                Action<Action<string>, Action<ErrorCodes, LinkCommunication.Core.Request.RequestData>> read, string value)[]
+            var settings = new (Action<Action<string>, string, Action<ErrorCodes, RequestData>> write,
+                Action<Action<string>, Action<ErrorCodes, RequestData>> read, string value)[]
             {
                 (manager.WriteWifiSSID, manager.ReadWifiSSID, "MyNet"),
                 (manager.WriteEthIP, manager.ReadEthIP, "10.0.0.7"),
