@@ -899,7 +899,8 @@ namespace LinkCommunication.Communication
                         catch (BadFormatException)
                         {
                             Debugger.Instance.Log(this.deviceId, "Catch");
-                            request.CallbackError(ErrorCodes.Wrong_Format, request);
+                            if (request.CallbackError != null)
+                                request.CallbackError(ErrorCodes.Wrong_Format, request);
                             _endResponse = true;
                         }
                         finally
@@ -912,7 +913,7 @@ namespace LinkCommunication.Communication
                     }
 
                     Debugger.Instance.Log(this.deviceId, "End parse (" + _endResponse.ToString() + ")");
-                    if (!_endResponse)
+                    if (!_endResponse && _currentRequest.CallbackError != null)
                     {
                         _currentRequest.CallbackError(ErrorCodes.TimeOut, _currentRequest);
                     }

@@ -72,14 +72,14 @@ namespace LinkCommunication.Core
                 result = new byte[Encoding.UTF8.GetByteCount(value)];
             }
 
-            Encoding.UTF8.GetBytes(value, 0, value.Length, result, 0);
+            int count = Encoding.UTF8.GetBytes(value, 0, value.Length, result, 0);
             // The first unused byte becomes a 0 terminator and every later one 0xFF; e.g. "AB"
             // with length 5 gives 41 42 00 FF FF.
-            if (value.Length < length)
+            if (count < length)
             {
-                for (int i = value.Length; i < length; i++)
+                for (int i = count; i < length; i++)
                 {
-                    if (i == value.Length)
+                    if (i == count)
                     {
                         result[i] = 0;
                     }

@@ -1,6 +1,6 @@
 /*
- * Exception raised when a request cannot be encoded; it keeps the failing RequestData and always
- * reports the same fixed French message.
+ * Exception raised when a request cannot be encoded; it keeps the failing RequestData and its cause
+ * as InnerException, and always reports the same fixed French message.
  */
 using LinkCommunication.Core.Request;
 using System;
@@ -11,7 +11,7 @@ namespace LinkCommunication.Exceptions
     {
         public RequestData Request { get; private set; }
 
-        public BadFormatException(RequestData request, Exception e)
+        public BadFormatException(RequestData request, Exception e) : base(null, e)
         {
             this.Request = request;
         }

@@ -26,7 +26,7 @@ namespace LinkCommunication.Exceptions
             {
                 // Request.ToString re-encodes the request through ToBytes, so the message shows
                 // the sent frame as dash-separated hex bytes.
-                return string.Format("Mauvais format de réponse pour la requête {0}. Reçu : {1}", this.Request.ToString(), this.Response);
+                return string.Format("Mauvais format de réponse pour la requête {0}. Reçu : {1}", this.Request?.ToString(), this.Response);
             }
         }
     }

@@ -27,6 +27,7 @@ namespace LinkCommunication.Tests
         {
             Assert.Equal(new byte[] { 0x41, 0x42, 0x00, 0xFF, 0xFF }, MsgHelper.StrToBytes("AB", 5));
             Assert.Equal(new byte[] { 0x41, 0x42 }, MsgHelper.StrToBytes("ABCD", 2));
+            Assert.Equal(new byte[] { 0xC3, 0xA9, 0x00, 0xFF }, MsgHelper.StrToBytes("\u00E9", 4));
             Assert.Equal(new byte[] { 10, 0, 0, 7 }, MsgHelper.IpStrToBytes("10.0.0.7"));
             Assert.ThrowsAny<Exception>(() => MsgHelper.IpStrToBytes("1.2.3"));
             Assert.Equal(new byte[] { 1 }, MsgHelper.BoolStrToBytes("01"));

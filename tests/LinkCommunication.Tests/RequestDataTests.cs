@@ -79,7 +79,7 @@ namespace LinkCommunication.Tests
         {
             RequestData failed = null;
             Assert.Equal("Wrong_Format", FakeManager.Run((cb, err) => this.manager.WriteEthIP(cb, "1.2.3", err), r => failed = r));
-            Assert.Throws<BadFormatException>(() => failed.ToBytes());
+            Assert.NotNull(Assert.Throws<BadFormatException>(() => failed.ToBytes()).InnerException);
 
             Assert.Equal("Wrong_Format", FakeManager.Run((cb, err) => this.manager.SendCmdTracking(new byte[30], cb, true, err), r => failed = r));
             Assert.Throws<BadFormatException>(() => failed.ToBytes());

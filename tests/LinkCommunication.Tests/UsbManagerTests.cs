@@ -122,6 +122,17 @@ namespace LinkCommunication.Tests
 
                 Assert.True(watch.Elapsed.TotalSeconds >= 8.5);
                 Assert.Equal(new[] { "Send message", "Try #2", "Try #3" }, logs.Where(l => l.StartsWith("Send") || l.StartsWith("Try")));
+
+                // Without an error callback, the time-out leaves the connection open
+                while (manager.IsBusy)
+                {
+                    Thread.Sleep(10);
+                }
+                ManualResetEventSlim idle = new ManualResetEventSlim();
+                manager.OnBusyChanged += busy => { if (!busy) idle.Set(); };
+                manager.SendCmdReset(value => { }, null);
+                Assert.True(idle.Wait(15000));
+                Assert.True(manager.IsRunning);
                 manager.Close();
             }
         }
