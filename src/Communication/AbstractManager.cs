@@ -872,7 +872,7 @@ namespace LinkCommunication.Communication
                         {
                             Debugger.Instance.Log(this.deviceId, "InTry");
 
-                            byte[] gniagniaArray = request.ToBytes();
+                            byte[] frame = request.ToBytes();
                             Debugger.Instance.Log(this.deviceId, "RequestData");
 
                             if (attempt > 0)
@@ -885,7 +885,7 @@ namespace LinkCommunication.Communication
                                 this.Log("Send message");
                             }
 
-                            SendMessage(gniagniaArray);
+                            SendMessage(frame);
               
                             Debugger.Instance.Log(this.deviceId, "Sent");
 

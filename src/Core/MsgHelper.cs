@@ -152,14 +152,13 @@ namespace LinkCommunication.Core
         /// <returns></returns>
         public static byte[] HexToBytes(string value)
         {
-            var unhexIntsLength = value.Length;
-            var unhexInted = new byte[unhexIntsLength / 2];
+            var bytes = new byte[value.Length / 2];
 
             // Same result as StringToByteArray with an index loop; e.g. "0AFF" gives 0A FF.
-            for (int i = 0; i < unhexIntsLength; i += 2)
-                unhexInted[i / 2] = Convert.ToByte(value.Substring(i, 2), 16);
+            for (int i = 0; i < value.Length; i += 2)
+                bytes[i / 2] = Convert.ToByte(value.Substring(i, 2), 16);
 
-            return unhexInted;
+            return bytes;
         }
     }
 }
