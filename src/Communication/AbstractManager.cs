@@ -229,7 +229,7 @@ namespace LinkCommunication.Communication
                 Identifier = identifier,
                 Callback = callback,
                 Format = MsgFormat.ACK,
-                ValueLength = ParamLength.BleName,
+                ValueLength = ParamLength.UpdateNano,
                 Value = target,
                 CallbackError = callbackError
             };
@@ -272,153 +272,153 @@ namespace LinkCommunication.Communication
 
         public void ReadMacDaughterboardType(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteMAC, Identifier.ProdVersionSoft, callback, MsgFormat.INT, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteMAC, Identifier.MacDaughterboardType, callback, MsgFormat.INT, callbackError));
         }
         public void ReadMacIMEI(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteMAC, Identifier.ProdVersionHard, callback, MsgFormat.HEX, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteMAC, Identifier.MacIMEI, callback, MsgFormat.HEX, callbackError));
         }
         public void ReadMacIMSI(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteMAC, Identifier.ProdCodeOUI, callback, MsgFormat.HEX, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteMAC, Identifier.MacIMSI, callback, MsgFormat.HEX, callbackError));
         }
         public void ReadMacMac(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteMAC, Identifier.ProdProductType, callback, MsgFormat.HEX, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteMAC, Identifier.MacMac, callback, MsgFormat.HEX, callbackError));
         }
 
         public void ReadEthDHCP(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.ProdVersionSoft, callback, MsgFormat.BOOL, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.EthDHCP, callback, MsgFormat.BOOL, callbackError));
         }
         public void ReadEthIP(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.ProdVersionHard, callback, MsgFormat.IP, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.EthIP, callback, MsgFormat.IP, callbackError));
         }
         public void ReadEthMASK(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.ProdCodeOUI, callback, MsgFormat.IP, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.EthMASK, callback, MsgFormat.IP, callbackError));
         }
         public void ReadEthGateway(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.ProdRTC, callback, MsgFormat.IP, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.EthGateway, callback, MsgFormat.IP, callbackError));
         }
         public void ReadEthDns1(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.ProdProductType, callback, MsgFormat.IP, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.EthDns1, callback, MsgFormat.IP, callbackError));
         }
         public void ReadEthDns2(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.ProdProductID, callback, MsgFormat.IP, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteETH, Identifier.EthDns2, callback, MsgFormat.IP, callbackError));
         }
 
         public void ReadWifiSSID(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.ProdVersionSoft, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.WifiSSID, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadWifiKeyWPA(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.ProdVersionHard, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.WifiKeyWPA, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadWifiKeyWEP(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.ProdCodeOUI, callback, MsgFormat.HEX, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.WifiKeyWEP, callback, MsgFormat.HEX, callbackError));
         }
         public void ReadWifiAuthentication(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.ProdRTC, callback, MsgFormat.INT, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.WifiAuthentication, callback, MsgFormat.INT, callbackError));
         }
         public void ReadWifiEncryption(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.ProdProductType, callback, MsgFormat.INT, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.WifiEncryption, callback, MsgFormat.INT, callbackError));
         }
         public void ReadWifiRSSI(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.ProdProductID, callback, MsgFormat.INT, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteWifi, Identifier.WifiRSSI, callback, MsgFormat.INT, callbackError));
         }
 
         public void ReadGprsAPN(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteGPRS, Identifier.ProdVersionSoft, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteGPRS, Identifier.GprsAPN, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadGprsNumber(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteGPRS, Identifier.ProdVersionHard, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteGPRS, Identifier.GprsNumber, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadGprsPIN(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteGPRS, Identifier.ProdCodeOUI, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteGPRS, Identifier.GprsPIN, callback, MsgFormat.ASCII, callbackError));
         }
 
         public void ReadBleEnable(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteBLE, Identifier.ProdVersionSoft, callback, MsgFormat.INT, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteBLE, Identifier.BleEnable, callback, MsgFormat.INT, callbackError));
         }
         public void ReadBleName(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteBLE, Identifier.ProdVersionHard, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteBLE, Identifier.BleName, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadBlePIN(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteBLE, Identifier.ProdCodeOUI, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteBLE, Identifier.BlePIN, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadBleMode(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteBLE, Identifier.ProdRTC, callback, MsgFormat.INT, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteBLE, Identifier.BleMode, callback, MsgFormat.INT, callbackError));
         }
 
         public void ReadPltfServerIP(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.ProdVersionSoft, callback, MsgFormat.IP, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.PltfTestServerIP, callback, MsgFormat.IP, callbackError));
         }
         public void ReadPltfServerUrl(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.ProdVersionHard, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.PltfServerUrl, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadPltfServerPort(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.ProdCodeOUI, callback, MsgFormat.INT, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.PltfServerPort, callback, MsgFormat.INT, callbackError));
         }
         public void ReadPltfServerAddressType(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.ProdRTC, callback, MsgFormat.BOOL, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.PltfEnableTestServer, callback, MsgFormat.BOOL, callbackError));
         }
         public void ReadPltfServerIcmp(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.ProdProductType, callback, MsgFormat.BOOL, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWritePltf, Identifier.PltfServerIcmp, callback, MsgFormat.BOOL, callbackError));
         }
 
         public void ReadCmdNanoCpt(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.ProdVersionSoft, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.CmdNanoCpt, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadCmdNano01(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.ProdVersionHard, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.CmdNano01, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadCmdNano02(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.ProdCodeOUI, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.CmdNano02, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadCmdNano03(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.ProdRTC, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.CmdNano03, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadCmdNano04(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.ProdProductType, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.CmdNano04, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadCmdNano05(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.ProdProductID, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.CmdNano05, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadCmdNano06(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.ProdProductStatus, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.CmdNano06, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadCmdNano07(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.ProdModemRelayID, callback, MsgFormat.ASCII, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteCmdNano, Identifier.CmdNano07, callback, MsgFormat.ASCII, callbackError));
         }
         public void ReadCmdNano08(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
@@ -515,19 +515,19 @@ namespace LinkCommunication.Communication
 
         public void ReadEepromZone1(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteEEPROM, Identifier.ProdVersionSoft, callback, MsgFormat.HEX, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteEEPROM, Identifier.EepromZone1, callback, MsgFormat.HEX, callbackError));
         }
         public void ReadEepromZone2(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteEEPROM, Identifier.ProdVersionHard, callback, MsgFormat.HEX, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteEEPROM, Identifier.EepromZone2, callback, MsgFormat.HEX, callbackError));
         }
         public void ReadEepromZone3(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteEEPROM, Identifier.ProdCodeOUI, callback, MsgFormat.HEX, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteEEPROM, Identifier.EepromZone3, callback, MsgFormat.HEX, callbackError));
         }
         public void ReadEepromZone4(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestRead(Structure.ReadWriteEEPROM, Identifier.ProdRTC, callback, MsgFormat.HEX, callbackError));
+            AddRequestInQueue(GetRequestRead(Structure.ReadWriteEEPROM, Identifier.EepromZone4, callback, MsgFormat.HEX, callbackError));
         }
 
         public void WriteProdVersionSoft(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
@@ -536,7 +536,7 @@ namespace LinkCommunication.Communication
         }
         public void WriteProdVersionHard(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteProd, Identifier.ProdVersionHard, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteProd, Identifier.ProdVersionHard, callback, value, ParamLength.ProdVersionHard, callbackError, MsgFormat.ASCII));
         }
         public void WriteProdCodeOUI(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
@@ -552,201 +552,201 @@ namespace LinkCommunication.Communication
         }
         public void WriteProdProductID(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteProd, Identifier.ProdProductID, callback, value, ParamLength.ProdCodeOUI, callbackError, MsgFormat.HEX));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteProd, Identifier.ProdProductID, callback, value, ParamLength.ProdProductID, callbackError, MsgFormat.HEX));
         }
         public void WriteProdProductStatus(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteProd, Identifier.ProdProductStatus, callback, value, ParamLength.ProdCodeOUI, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteProd, Identifier.ProdProductStatus, callback, value, ParamLength.ProdProductStatus, callbackError, MsgFormat.ASCII));
         }
         public void WriteProdModemRelayID(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteProd, Identifier.ProdModemRelayID, callback, value, ParamLength.ProdCodeOUI, callbackError, MsgFormat.HEX));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteProd, Identifier.ProdModemRelayID, callback, value, ParamLength.ProdModemRelayID, callbackError, MsgFormat.HEX));
         }
 
 
         public void WriteMacDaughterboardType(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteMAC, Identifier.ProdVersionSoft, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.INT));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteMAC, Identifier.MacDaughterboardType, callback, value, ParamLength.MacDaughterboardType, callbackError, MsgFormat.INT));
         }
         public void WriteMacIMEI(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteMAC, Identifier.ProdVersionHard, callback, value, ParamLength.MacIMEI, callbackError, MsgFormat.HEX));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteMAC, Identifier.MacIMEI, callback, value, ParamLength.MacIMEI, callbackError, MsgFormat.HEX));
         }
         public void WriteMacIMSI(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteMAC, Identifier.ProdCodeOUI, callback, value, ParamLength.MacIMEI, callbackError, MsgFormat.HEX));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteMAC, Identifier.MacIMSI, callback, value, ParamLength.MacIMSI, callbackError, MsgFormat.HEX));
         }
 
         public void WriteEthDHCP(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.ProdVersionSoft, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.BOOL));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.EthDHCP, callback, value, ParamLength.EthDHCP, callbackError, MsgFormat.BOOL));
         }
         public void WriteEthIP(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.ProdVersionHard, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.IP));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.EthIP, callback, value, ParamLength.EthIP, callbackError, MsgFormat.IP));
         }
         public void WriteEthMASK(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.ProdCodeOUI, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.IP));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.EthMASK, callback, value, ParamLength.EthMASK, callbackError, MsgFormat.IP));
         }
         public void WriteEthGateway(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.ProdRTC, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.IP));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.EthGateway, callback, value, ParamLength.EthGateway, callbackError, MsgFormat.IP));
         }
         public void WriteEthDns1(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.ProdProductType, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.IP));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.EthDns1, callback, value, ParamLength.EthDns1, callbackError, MsgFormat.IP));
         }
         public void WriteEthDns2(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.ProdProductID, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.IP));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteETH, Identifier.EthDns2, callback, value, ParamLength.EthDns2, callbackError, MsgFormat.IP));
         }
 
         public void WriteWifiSSID(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.ProdVersionSoft, callback, value, ParamLength.WifiSSID, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.WifiSSID, callback, value, ParamLength.WifiSSID, callbackError, MsgFormat.ASCII));
         }
         public void WriteWifiKeyWPA(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.ProdVersionHard, callback, value, ParamLength.WifiKeyWPA, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.WifiKeyWPA, callback, value, ParamLength.WifiKeyWPA, callbackError, MsgFormat.ASCII));
         }
         public void WriteWifiKeyWEP(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.ProdCodeOUI, callback, value, ParamLength.WifiSSID, callbackError, MsgFormat.HEX));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.WifiKeyWEP, callback, value, ParamLength.WifiKeyWEP, callbackError, MsgFormat.HEX));
         }
         public void WriteWifiAuthentication(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.ProdRTC, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.INT));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.WifiAuthentication, callback, value, ParamLength.WifiAuthentication, callbackError, MsgFormat.INT));
         }
         public void WriteWifiEncryption(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.ProdProductType, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.INT));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.WifiEncryption, callback, value, ParamLength.WifiEncryption, callbackError, MsgFormat.INT));
         }
         public void WriteWifiRSSI(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.ProdProductID, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.INT));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteWifi, Identifier.WifiRSSI, callback, value, ParamLength.WifiRSSI, callbackError, MsgFormat.INT));
         }
 
         public void WriteGprsAPN(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteGPRS, Identifier.ProdVersionSoft, callback, value, ParamLength.MacIMEI, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteGPRS, Identifier.GprsAPN, callback, value, ParamLength.GprsAPN, callbackError, MsgFormat.ASCII));
         }
         public void WriteGprsNumber(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteGPRS, Identifier.ProdVersionHard, callback, value, ParamLength.GprsNumber, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteGPRS, Identifier.GprsNumber, callback, value, ParamLength.GprsNumber, callbackError, MsgFormat.ASCII));
         }
         public void WriteGprsPIN(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteGPRS, Identifier.ProdCodeOUI, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteGPRS, Identifier.GprsPIN, callback, value, ParamLength.GprsPIN, callbackError, MsgFormat.ASCII));
         }
 
         public void WriteBleEnable(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteBLE, Identifier.ProdVersionSoft, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.BOOL));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteBLE, Identifier.BleEnable, callback, value, ParamLength.BleEnable, callbackError, MsgFormat.BOOL));
         }
         public void WriteBleName(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteBLE, Identifier.ProdVersionHard, callback, value, ParamLength.BleName, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteBLE, Identifier.BleName, callback, value, ParamLength.BleName, callbackError, MsgFormat.ASCII));
         }
         public void WriteBlePIN(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteBLE, Identifier.ProdCodeOUI, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteBLE, Identifier.BlePIN, callback, value, ParamLength.BlePIN, callbackError, MsgFormat.ASCII));
         }
         public void WriteBleMode(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteBLE, Identifier.ProdRTC, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.INT));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteBLE, Identifier.BleMode, callback, value, ParamLength.BleMode, callbackError, MsgFormat.INT));
         }
 
         public void WritePltfServerIP(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.ProdVersionSoft, callback, value, ParamLength.ProdVersionSoft, callbackError, MsgFormat.IP));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.PltfTestServerIP, callback, value, ParamLength.PltfTestServerIP, callbackError, MsgFormat.IP));
         }
         public void WritePltfServerUrl(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.ProdVersionHard, callback, value, ParamLength.WifiKeyWPA, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.PltfServerUrl, callback, value, ParamLength.PltfServerUrl, callbackError, MsgFormat.ASCII));
         }
         public void WritePltfServerPort(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.ProdCodeOUI, callback, value, ParamLength.PltfServerPort, callbackError, MsgFormat.INT));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.PltfServerPort, callback, value, ParamLength.PltfServerPort, callbackError, MsgFormat.INT));
         }
         public void WritePltfServerAddressType(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.ProdRTC, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.BOOL));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.PltfEnableTestServer, callback, value, ParamLength.PltfEnableTestServer, callbackError, MsgFormat.BOOL));
         }
         public void WritePltfServerIcmp(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.ProdProductType, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.BOOL));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWritePltf, Identifier.PltfServerIcmp, callback, value, ParamLength.ProdProductType, callbackError, MsgFormat.BOOL));
         }
 
         public void WriteEepromZone1(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteEEPROM, Identifier.ProdVersionSoft, callback, value, ParamLength.EepromZone1, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteEEPROM, Identifier.EepromZone1, callback, value, ParamLength.EepromZone1, callbackError, MsgFormat.ASCII));
         }
         public void WriteEepromZone2(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteEEPROM, Identifier.ProdVersionHard, callback, value, ParamLength.EepromZone1, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteEEPROM, Identifier.EepromZone2, callback, value, ParamLength.EepromZone2, callbackError, MsgFormat.ASCII));
         }
         public void WriteEepromZone3(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteEEPROM, Identifier.ProdCodeOUI, callback, value, ParamLength.EepromZone1, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteEEPROM, Identifier.EepromZone3, callback, value, ParamLength.EepromZone3, callbackError, MsgFormat.ASCII));
         }
         public void WriteEepromZone4(Action<string> callback, string value, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteEEPROM, Identifier.ProdRTC, callback, value, ParamLength.EepromZone1, callbackError, MsgFormat.ASCII));
+            AddRequestInQueue(GetRequestWrite(Structure.ReadWriteEEPROM, Identifier.EepromZone4, callback, value, ParamLength.EepromZone4, callbackError, MsgFormat.ASCII));
         }
 
 
         public void SendCmdReset(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteProd, Identifier.ProdVersionSoft, callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdReset, Identifier.Reset, callback, callbackError));
         }
         public void SendCmdBuzzer(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteMAC, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdBuzzer, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdRelay(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteETH, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdRelay, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedPwr(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteWifi, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedPwr, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedRF(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteGPRS, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedRF, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedETH(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteBLE, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedETH, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedSW2(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWritePltf, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedSW2, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedTriOff(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteStatus, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedTriOff, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedTriGreen(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteDebug, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedTriGreen, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedTriBlue(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWritePtr, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedTriBlue, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedTriRed(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteCmdNano, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedTriRed, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdLedTriWhite(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteEEPROM, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdLedTriWhite, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdModeManual(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.ReadWriteFlash, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdModeManual, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdTracking(byte[] buffer, Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
@@ -754,15 +754,15 @@ namespace LinkCommunication.Communication
         }
         public void SendCmdModeTest(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.CmdModeTest, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdModeTest, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdEchoTrameMsr(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.CmdEchoTrameMsr, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdEchoTrameMsr, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdModeTracking(Action<string> callback, bool state, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestCmd(Structure.CmdModeTracking, (Identifier)System.Enum.ToObject(typeof(Identifier), state ? 0x41 : 0x42), callback, callbackError));
+            AddRequestInQueue(GetRequestCmd(Structure.CmdModeTracking, state ? Identifier.CmdOn : Identifier.CmdOff, callback, callbackError));
         }
         public void SendCmdRangeTest(Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
@@ -774,18 +774,18 @@ namespace LinkCommunication.Communication
             switch (device)
             {
                 case DeviceType.Link:
-                    structure = Structure.ReadWriteFlash;
+                    structure = Structure.UpdateModem;
                     break;
                 case DeviceType.Alarm:
-                    structure = Structure.CmdRangeTest;
+                    structure = Structure.UpdateAlarm;
                     break;
                 case DeviceType.NanoSPY:
-                    structure = Structure.CmdTracking;
+                    structure = Structure.UpdateNano;
                     break;
                 default:
                     throw new Exception();
             }
-            AddRequestInQueue(GetRequestUpdate(structure, Identifier.CmdNano18, callback, buffer, callbackError));
+            AddRequestInQueue(GetRequestUpdate(structure, Identifier.FlashStart, callback, buffer, callbackError));
         }
         public void SendFirmwareIntermediate(byte[] buffer, DeviceType device, Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
@@ -793,18 +793,18 @@ namespace LinkCommunication.Communication
             switch (device)
             {
                 case DeviceType.Link:
-                    structure = Structure.ReadWriteFlash;
+                    structure = Structure.UpdateModem;
                     break;
                 case DeviceType.Alarm:
-                    structure = Structure.CmdRangeTest;
+                    structure = Structure.UpdateAlarm;
                     break;
                 case DeviceType.NanoSPY:
-                    structure = Structure.CmdTracking;
+                    structure = Structure.UpdateNano;
                     break;
                 default:
                     throw new Exception();
             }
-            AddRequestInQueue(GetRequestUpdate(structure, Identifier.CmdNano08, callback, buffer, callbackError));
+            AddRequestInQueue(GetRequestUpdate(structure, Identifier.FlashIntermediate, callback, buffer, callbackError));
         }
         public void SendFirmwareEnd(byte[] buffer, DeviceType device, Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
@@ -812,22 +812,22 @@ namespace LinkCommunication.Communication
             switch (device)
             {
                 case DeviceType.Link:
-                    structure = Structure.ReadWriteFlash;
+                    structure = Structure.UpdateModem;
                     break;
                 case DeviceType.Alarm:
-                    structure = Structure.CmdRangeTest;
+                    structure = Structure.UpdateAlarm;
                     break;
                 case DeviceType.NanoSPY:
-                    structure = Structure.CmdTracking;
+                    structure = Structure.UpdateNano;
                     break;
                 default:
                     throw new Exception();
             }
-            AddRequestInQueue(GetRequestUpdate(structure, Identifier.ProdProductType, callback, buffer, callbackError));
+            AddRequestInQueue(GetRequestUpdate(structure, Identifier.FlashEnd, callback, buffer, callbackError));
         }
         public void SendFirmwareNanoSpy(string nanoSpy, Action<string> callback, Action<ErrorCodes, RequestData> callbackError)
         {
-            AddRequestInQueue(GetRequestUpdateDevice(Identifier.CmdNano13, callback, nanoSpy, callbackError));
+            AddRequestInQueue(GetRequestUpdateDevice(Identifier.UpdateNanoSpy, callback, nanoSpy, callbackError));
         }
 
         private void AddRequestInQueue(RequestData request)
