@@ -1,7 +1,7 @@
 /*
  * Maps the structure and identifier of a response to the ParamKey naming the setting it carries.
- * The same identifier stands for a different setting under each structure: ProdVersionSoft is the
- * software version under ReadWriteProd, DHCP under ReadWriteETH and the SSID under ReadWriteWifi.
+ * The same identifier stands for a different setting under each structure: 'A' is the software
+ * version under ReadWriteProd, DHCP under ReadWriteETH and the SSID under ReadWriteWifi.
  * Any pair not listed, including structures with no case, returns ParamKey.UNKNOWN.
  */
 using LinkCommunication.Core.Request.Enum;
@@ -34,39 +34,39 @@ namespace LinkCommunication.Core
                 case Structure.ReadWriteMAC:
                     switch (identifier)
                     {
-                        case Identifier.ProdVersionSoft: return ParamKey.DAUGHTERBOARD_TYPE;
-                        case Identifier.ProdRTC: return ParamKey.BLE_PRESENT;
+                        case Identifier.MacDaughterboardType: return ParamKey.DAUGHTERBOARD_TYPE;
+                        case Identifier.MacBlePresent: return ParamKey.BLE_PRESENT;
                     }
                     break;
                 case Structure.ReadWriteETH:
                     switch (identifier)
                     {
-                        case Identifier.ProdVersionSoft: return ParamKey.DHCP;
-                        case Identifier.ProdVersionHard: return ParamKey.IP;
-                        case Identifier.ProdCodeOUI: return ParamKey.MASK;
-                        case Identifier.ProdRTC: return ParamKey.GATEWAY;
-                        case Identifier.ProdProductType: return ParamKey.DNS1;
-                        case Identifier.ProdProductID: return ParamKey.DNS2;
+                        case Identifier.EthDHCP: return ParamKey.DHCP;
+                        case Identifier.EthIP: return ParamKey.IP;
+                        case Identifier.EthMASK: return ParamKey.MASK;
+                        case Identifier.EthGateway: return ParamKey.GATEWAY;
+                        case Identifier.EthDns1: return ParamKey.DNS1;
+                        case Identifier.EthDns2: return ParamKey.DNS2;
                     }
                     break;
-                // Wi-Fi maps only three identifiers, so ProdRTC or ProdProductType under this
-                // structure also come back as UNKNOWN.
+                // Wi-Fi maps only three identifiers, so WifiAuthentication or WifiEncryption under
+                // this structure also come back as UNKNOWN.
                 case Structure.ReadWriteWifi:
                     switch (identifier)
                     {
-                        case Identifier.ProdVersionSoft: return ParamKey.SSID;
-                        case Identifier.ProdCodeOUI: return ParamKey.WEP_KEY;
-                        case Identifier.ProdVersionHard: return ParamKey.WPA_KEY;
+                        case Identifier.WifiSSID: return ParamKey.SSID;
+                        case Identifier.WifiKeyWEP: return ParamKey.WEP_KEY;
+                        case Identifier.WifiKeyWPA: return ParamKey.WPA_KEY;
                     }
                     break;
                 case Structure.ReadWritePltf:
                     switch (identifier)
                     {
-                        case Identifier.ProdVersionHard: return ParamKey.SERVER_URL;
-                        case Identifier.ProdCodeOUI: return ParamKey.SERVER_PORT;
-                        case Identifier.ProdRTC: return ParamKey.SERVER_ADDRESS_TYPE;
-                        case Identifier.ProdVersionSoft: return ParamKey.SERVER_IP;
-                        case Identifier.ProdProductType: return ParamKey.SERVER_ICMP;
+                        case Identifier.PltfServerUrl: return ParamKey.SERVER_URL;
+                        case Identifier.PltfServerPort: return ParamKey.SERVER_PORT;
+                        case Identifier.PltfEnableTestServer: return ParamKey.SERVER_ADDRESS_TYPE;
+                        case Identifier.PltfTestServerIP: return ParamKey.SERVER_IP;
+                        case Identifier.PltfServerIcmp: return ParamKey.SERVER_ICMP;
                     }
                     break;
             }
