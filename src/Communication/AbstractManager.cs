@@ -853,7 +853,7 @@ namespace LinkCommunication.Communication
             int attempt = 0;
 
             Debugger.Instance.Log(this.deviceId, "Launching send task");
-            System.Threading.Tasks.Task.Factory.StartNew(
+            Task.Factory.StartNew(
                 () =>
                 {
                     Debugger.Instance.Log(this.deviceId, "Send task launched");
@@ -890,7 +890,7 @@ namespace LinkCommunication.Communication
                             Debugger.Instance.Log(this.deviceId, "Sent");
 
 
-                            while (!_endResponse && DateTime.Now < (endDateTime))
+                            while (!_endResponse && DateTime.Now < endDateTime)
                             {
                                 // On attend la reponse
                                 System.Threading.Thread.Sleep(50);

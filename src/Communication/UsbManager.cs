@@ -35,7 +35,7 @@ namespace LinkCommunication.Communication
         public override void Close()
         {
             base.Close();
-            LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Close");
+            Debugger.Instance.Log(this.deviceId, "Close");
             try
             {
                 this.StopListening();
@@ -62,10 +62,10 @@ namespace LinkCommunication.Communication
         }
         public override void Connect(string deviceId)
         {
-            LinkCommunication.Core.Debugger.Instance.Log(deviceId, "Connecting");
+            Debugger.Instance.Log(deviceId, "Connecting");
             this._serialPort.PortName = deviceId;
             this._serialPort.Open();
-            LinkCommunication.Core.Debugger.Instance.Log(deviceId, "Opened " + this._serialPort.IsOpen);
+            Debugger.Instance.Log(deviceId, "Opened " + this._serialPort.IsOpen);
             base.Connect(deviceId);
             base.FireConnectionChanged(true, null);
         }
@@ -80,7 +80,7 @@ namespace LinkCommunication.Communication
             }
             catch (Exception)
             {
-                LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "ReadMessage exception");
+                Debugger.Instance.Log(this.deviceId, "ReadMessage exception");
                 if (base.IsRunning)
                 {
                     base.FireConnectionChanged(false, "Perte de la communication");
@@ -90,28 +90,28 @@ namespace LinkCommunication.Communication
         }
         protected override void SendMessage(string message)
         {
-            LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Write string");
+            Debugger.Instance.Log(this.deviceId, "Write string");
             this._serialPort.WriteLine(message);
-            LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Wrote string");
+            Debugger.Instance.Log(this.deviceId, "Wrote string");
         }
         protected override void SendMessage(byte[] message)
         {
-            LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Write byte[]");
+            Debugger.Instance.Log(this.deviceId, "Write byte[]");
             this._serialPort.Write(message, 0, message.Length);
-            LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Wrote byte[]");
+            Debugger.Instance.Log(this.deviceId, "Wrote byte[]");
         }
         protected override void SendMessage(char[] message)
         {
-            LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Write char[]");
+            Debugger.Instance.Log(this.deviceId, "Write char[]");
             this._serialPort.Write(message, 0, message.Length);
-            LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Wrote char[]");
+            Debugger.Instance.Log(this.deviceId, "Wrote char[]");
         }
         public override void StartListening()
         {
             if (!this._isListening)
             {
-                LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Starting message listening");
-                this.Log("Starting message listening", new object[0]);
+                Debugger.Instance.Log(this.deviceId, "Starting message listening");
+                this.Log("Starting message listening");
                 this._serialPort.DataReceived += new SerialDataReceivedEventHandler(this._serialPort_DataReceived);
                 this._isListening = true;
             }
@@ -120,8 +120,8 @@ namespace LinkCommunication.Communication
         {
             if (this._isListening)
             {
-                LinkCommunication.Core.Debugger.Instance.Log(this.deviceId, "Stoping message listening");
-                base.Log("Stoping message listening", new object[0]);
+                Debugger.Instance.Log(this.deviceId, "Stoping message listening");
+                base.Log("Stoping message listening");
                 this._serialPort.DataReceived -= new SerialDataReceivedEventHandler(this._serialPort_DataReceived);
                 this._isListening = false;
             }

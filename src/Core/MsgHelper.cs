@@ -125,11 +125,11 @@ namespace LinkCommunication.Core
             // yields 0.
             if (value == MsgConstants.Response.TRUE)
             {
-                result[0] = (byte)1;
+                result[0] = 1;
             }
             else
             {
-                result[0] = (byte)0;
+                result[0] = 0;
             }
             return result;
         }

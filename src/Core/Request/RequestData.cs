@@ -124,7 +124,7 @@ namespace LinkCommunication.Core.Request
                             // start, so the data block is always 256 bytes long.
                             for (int i = this.RawData.Length + total - 1; i < 256 + total - 1; i++)
                             {
-                                data[i] = (byte)0xFF;
+                                data[i] = 0xFF;
                             }
                         }
                     }
