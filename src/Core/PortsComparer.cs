@@ -13,13 +13,11 @@ namespace LinkCommunication.Core
     /// </summary>
     public class PortsComparer : IComparer<string>
     {
-        public int Compare(string x, string y)
+        public int Compare(string firstInput, string secondInput)
         {
-            var firstInput = x;
             // A null on either side makes the pair compare equal, so nulls get no defined place in
             // a sort.
             if (firstInput == null) return 0;
-            var secondInput = y;
             if (secondInput == null) return 0;
 
             int len1 = firstInput.Length;
